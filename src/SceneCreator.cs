@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class SceneCreator : MonoBehaviour {
+
+	public static SceneCreator me;
+
+	void Awake() {
+		me = this;
+	}
+
+	/// <summary>
+	/// With type "" and a non-empty name, it calls itself with the name as the type. Every other
+	/// type leaves so null, which is dereferenced below.
+	/// </summary>
+	virtual public SceneObject CreateSceneObject(string name, string objectType) {
+
+		SceneObject so = null;
+		
+		GameObject go = null;
+		switch(objectType) {
+			case "":
+				if(string.IsNullOrEmpty(name)) break;
+
+				so = CreateSceneObject(name, name);
+			break;
+			default:
+
+			break;
+		}
+
+		so.saveName = name;
+		so.saveType = objectType;
+
+		return so;
+	}
+
+}
