@@ -422,10 +422,10 @@ public class AnimatedCurve : CurveObject
 public class CurveAnimData
 {
     public int i;
-    public AnimationCurve n;
-    public AnimationCurve x;
-    public AnimationCurve y;
-    public AnimationCurve z;
+    public AnimationCurve n = new AnimationCurve();
+    public AnimationCurve x = new AnimationCurve();
+    public AnimationCurve y = new AnimationCurve();
+    public AnimationCurve z = new AnimationCurve();
 
     public CurveAnimData() { }
 

@@ -105,14 +105,14 @@ public class GameController : MonoBehaviour {
 		} else {
 			for (int i = 0; i < seaBottomVerts.Length; i++) {
 				if (i % 2 != 0) {
-					// Here odd indices take curve points and even indices edge points, the
+					// Here odd indices take curve points and even indices bottom-edge points, the
 					// opposite of the first build, and the lerp uses Length - 2 as the divisor.
 					var lerper = SeaSkin.GetCurveLengthDistributedLerp(0, 1, (i - 1) * (1f / (seaBottomVerts.Length - 2)));
 					seaBottomVerts[i] = new Vector3(lerper.x, lerper.y, lerper.z);
 				} else {
 					seaBottomVerts[i] = new Vector3(
 						leftHorizon.x + (i * (1f / (seaBottomVerts.Length - 2)) * screenWorldDimensions.x),
-						leftHorizon.y + screenWorldDimensions.y / 2,
+						leftHorizon.y - screenWorldDimensions.y / 2,
 						rightHorizon.z
 					);
 				}

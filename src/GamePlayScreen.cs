@@ -34,12 +34,13 @@ public class GamePlayScreen : GUIScreen {
 	/// <summary>
 	/// Shows the collected count as it is when called; it does not count anything itself.
 	/// </summary>
-	void increaseScore(){
+	public void increaseScore(){
 
 		TrashPicked.text = "Trash Picked Up:" + GameController.me.trashCollected;
 
 	}
-	void increaseNegs() {
+	public void increaseNegs() {
+		TrashEaten.text = "Trash Eaten:" + GameController.me.trashEaten;
 	}
 
 

@@ -296,7 +296,7 @@ public class OrientationRecorder : MonoBehaviour {
 	}
 	public int GetTimeIndex(float time) {
 		// Scans back from the end and stops at the first event earlier than time. The result is
-		// never below 0.
+		// never below 0: it is 0 also when no event is earlier.
 		int index = eventTimes.Count - 1;
 		for(int i = index; i > 0; i--) {
 			if(eventTimes[i] < time) {
@@ -307,7 +307,9 @@ public class OrientationRecorder : MonoBehaviour {
 		return (index > 0? index : 0);
 	}
 	public void InsertEvent(float time, string attr, DataStore data) {
+		// Goes after the last event earlier than time, so the lists stay in time order.
 		int index = GetTimeIndex(time);
+		if(eventTimes[index] < time) index++;
 		
 		eventTimes.Insert(index, time);
 		eventAttrs.Insert(index, attr);

@@ -13,17 +13,22 @@ public class SceneController : MonoBehaviour {
 	public List<SceneObject> sceneObjects = new List<SceneObject>();
 	public float savePeriod = 60.0f;
 	private List<string> usedNames = new List<string>();
+	private float lastSaveTime;
 	void Awake() {
 		me = this;
 		localSaves = JSONObject.arr;
 	}
 	void Start() {
 		
+		VerifyLocalSaveData();
 		// Stores an initial snapshot so there is always at least one entry to fall back on.
 		SaveLocal();//save initial zero data so we can fall back on something
 	}
 	void Update() {
-		
+		if(Time.time - lastSaveTime >= savePeriod) {
+			UpdateSave();
+			lastSaveTime = Time.time;
+		}
 	}
 
 	public static float GetTotalRunTime() {
@@ -179,9 +184,9 @@ public class SceneController : MonoBehaviour {
 		// List actors
 		foreach(SceneObject so in sceneObjects)
 		{
-			if(so == null || so.myRecorder == null || so.myRecorder.SaveRecording() == null) continue;
+			if(so == null || so.myORecord == null || so.myORecord.SaveRecording() == null) continue;
 			
-			objectSaves.AddField(so.saveName, so.myRecorder.SaveRecording() );
+			objectSaves.AddField(so.saveName, so.myORecord.SaveRecording() );
 			if(!so.sceneDependancies) { objectTypes.AddField(so.saveName, so.saveType); }
 		}
 		
@@ -200,8 +205,8 @@ public class SceneController : MonoBehaviour {
 	public void LoadObjectRecordingJSON( JSONObject loadedJSON, bool clearScene = false ) {
 		List<SceneObject> existingSO = new List<SceneObject>(sceneObjects);
 		
-		// The scene is only cleared when the loaded JSON cannot be read as a dictionary.
-		if(loadedJSON.ToDictionary() == null && clearScene) {
+		// With clearScene set, the scene is cleared before a dictionary of recordings is loaded.
+		if(loadedJSON.ToDictionary() != null && clearScene) {
 			for(int i = 0; i < existingSO.Count; i++)
 			{
 				if(existingSO[i] != null && existingSO[i].gameObject != null) DestroyImmediate( existingSO[i].gameObject );

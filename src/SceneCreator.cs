@@ -10,7 +10,7 @@ public class SceneCreator : MonoBehaviour {
 
 	/// <summary>
 	/// With type "" and a non-empty name, it calls itself with the name as the type. Every other
-	/// type leaves so null, which is dereferenced below.
+	/// type makes a GameObject of that name with a SceneObject on it.
 	/// </summary>
 	virtual public SceneObject CreateSceneObject(string name, string objectType) {
 
@@ -24,7 +24,8 @@ public class SceneCreator : MonoBehaviour {
 				so = CreateSceneObject(name, name);
 			break;
 			default:
-
+				go = new GameObject(name);
+				so = go.AddComponent<SceneObject>();
 			break;
 		}
 

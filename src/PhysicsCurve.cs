@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PhysicsCurve : CurveObject {
+	public static new CurveObject CreateCurve() {
+		return CreateCurve<PhysicsCurve>(defaultPoints);
+	}
+}
