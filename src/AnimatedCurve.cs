@@ -111,7 +111,7 @@ public class AnimatedCurve : CurveObject
 
             for (int i = 0; i < startDataKeys.Count; i++)
             {
-                if (startDataKeys[i].str == data.str)
+                if (startDataKeys[i].str == data.str && startDataKeys[i].i == data.i)
                 {
                     if (data.str == CurveAnimationAttributes.curvePointPos.ToString())
                     {
