@@ -50,7 +50,7 @@ namespace UnityEngine {
 				if (!g.activeInHierarchy || (layerMask & 1 << g.layer) == 0) continue;
 				foreach (Component c in g.components) {
 					if (c is Collider col && col.enabled && Enter(ray, col.bounds, out float t) && t <= maxDistance) {
-						hits.Add(new RaycastHit { collider = col, point = ray.origin + ray.direction * t, distance = t });
+						hits.Add(new RaycastHit { collider = col, point = ray.origin + ray.direction * t });
 					}
 				}
 			}

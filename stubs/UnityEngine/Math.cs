@@ -106,28 +106,6 @@ namespace UnityEngine {
 
 		static float Deg(float radians) => (radians * Mathf.Rad2Deg % 360 + 360) % 360;
 
-		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) {
-			Vector3 f = forward.normalized, r = Vector3.Cross(upwards, f).normalized;
-			if (r.sqrMagnitude == 0) return FromToRotation(Vector3.forward, f);
-			Vector3 u = Vector3.Cross(f, r);
-			// The rotation whose matrix has the columns r, u, f.
-			float s, tr = r.x + u.y + f.z;
-			if (tr > 0) {
-				s = MathF.Sqrt(tr + 1) * 2;
-				return new Quaternion((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, s / 4);
-			}
-			if (r.x > u.y && r.x > f.z) {
-				s = MathF.Sqrt(1 + r.x - u.y - f.z) * 2;
-				return new Quaternion(s / 4, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s);
-			}
-			if (u.y > f.z) {
-				s = MathF.Sqrt(1 + u.y - r.x - f.z) * 2;
-				return new Quaternion((u.x + r.y) / s, s / 4, (f.y + u.z) / s, (f.x - r.z) / s);
-			}
-			s = MathF.Sqrt(1 + f.z - r.x - u.y) * 2;
-			return new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, s / 4, (r.y - u.x) / s);
-		}
-
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection) {
 			Vector3 a = fromDirection.normalized, b = toDirection.normalized, c = Vector3.Cross(a, b);
 			float d = Vector3.Dot(a, b);
@@ -160,17 +138,7 @@ namespace UnityEngine {
 		public const float PI = MathF.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
 		public static float Sin(float f) => MathF.Sin(f);
 		public static float Cos(float f) => MathF.Cos(f);
-		public static float Atan2(float y, float x) => MathF.Atan2(y, x);
-		public static float Sqrt(float f) => MathF.Sqrt(f);
-		public static float Abs(float f) => MathF.Abs(f);
-		public static int Abs(int i) => Math.Abs(i);
-		public static float Min(float a, float b) => MathF.Min(a, b);
-		public static int Min(int a, int b) => Math.Min(a, b);
-		public static float Max(float a, float b) => MathF.Max(a, b);
-		public static int Max(int a, int b) => Math.Max(a, b);
-		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-		public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-		public static float Clamp01(float value) => Clamp(value, 0, 1);
+		public static float Clamp01(float value) => value < 0 ? 0 : value > 1 ? 1 : value;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static int FloorToInt(float f) => (int)MathF.Floor(f);
 	}
@@ -224,7 +192,6 @@ namespace UnityEngine {
 	public struct RaycastHit {
 		public Collider collider;
 		public Vector3 point;
-		public float distance;
 	}
 
 	public struct Color {

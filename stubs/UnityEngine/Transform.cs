@@ -27,7 +27,6 @@ namespace UnityEngine {
 			set => localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
 		}
 
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => _parent is null ? ls : Vector3.Mul(_parent.lossyScale, ls);
 		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
@@ -57,12 +56,6 @@ namespace UnityEngine {
 		public Vector3 InverseTransformPoint(Vector3 p) {
 			if (_parent is not null) p = _parent.InverseTransformPoint(p);
 			return Vector3.Div(Quaternion.Inverse(lr) * (p - lp), ls);
-		}
-
-		public int childCount => children.Count;
-
-		public Transform GetChild(int index) {
-			return children[index];
 		}
 
 		public IEnumerator GetEnumerator() {
