@@ -42,11 +42,10 @@ namespace UnityEngine {
 		public static void DestroyImmediate(Object o) {
 			if (o is GameObject g) {
 				Kill(g);
-			} else if (o is Component c) {
+			} else {
+				var c = (Component)o;
 				c.gameObject.components.Remove(c);
 				Mark(c);
-			} else {
-				o.destroyed = true;
 			}
 		}
 
@@ -79,12 +78,7 @@ namespace UnityEngine {
 		// Copies the object with its children and components. References into the copied hierarchy
 		// are pointed at the copy; serialized arrays and Lists and the mesh are the copy's own.
 		public static Object Instantiate(Object original) {
-			GameObject src = original is Component oc ? oc.gameObject : original as GameObject;
-			if (src is null) {
-				Object o = (Object)original.MemberwiseClone();
-				o.name = original.name + "(Clone)";
-				return o;
-			}
+			var src = (GameObject)original;
 			var map = new Dictionary<Object, Object>();
 			var made = new List<Component>();
 			GameObject root = Copy(src, null, map, made);
@@ -93,7 +87,7 @@ namespace UnityEngine {
 			root.transform.lr = src.transform.rotation;
 			root.name = src.name + "(Clone)";
 			GameObject.Wake(root);
-			return original is Component ? map[original] : root;
+			return root;
 		}
 
 		static GameObject Copy(GameObject s, Transform parent, Dictionary<Object, Object> map, List<Component> made) {
