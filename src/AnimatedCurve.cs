@@ -86,12 +86,10 @@ public class AnimatedCurve : CurveObject
     public bool HasIntAttr(int i, string str)
     {
         if (animAttrs.Contains(str))
-        { // If one is contained, that means that one of each was contained
-          // it was MOST likely stored in tandem
-          // find
+        { // find the entry of this attribute with this index
             for (int j = 0; j < animAttrs.Count; j++)
             {
-                if (animAttrData[j].i == i)
+                if (animAttrs[j] == str && animAttrData[j].i == i)
                 {
                     return true;
                 }
@@ -167,7 +165,7 @@ public class AnimatedCurve : CurveObject
         { // if not, add it to the keyframe
             for (int i = 0; i < animAttrs.Count; i++)
             {
-                if (data.i == i)
+                if (animAttrs[i] == data.str && animAttrData[i].i == data.i)
                 {
                     attrIndex = i;
                 }
@@ -245,6 +243,7 @@ public class AnimatedCurve : CurveObject
                 str = animAttrs[i],
                 i = animAttrData[i].i,
                 n = animAttrData[i].n.Evaluate(currentTime),
+                b = animAttrData[i].n.Evaluate(currentTime) >= .5f,
                 v3 = new Vector3(
                     animAttrData[i].x.Evaluate(currentTime),
                     animAttrData[i].y.Evaluate(currentTime),

@@ -26,7 +26,7 @@ public class CurveCollection : MonoBehaviour {
     public Vector3 GetCurveCollectionLerp(float timeStart, float timeEnd, float currentTime)
     {
         if (curveList.Count <= 0) { return Vector3.zero; }
-        float time01 = currentTime / (timeEnd - timeStart);
+        float time01 = (currentTime - timeStart) / (timeEnd - timeStart);
         int curveIndex1 = Mathf.FloorToInt(curveList.Count * time01);
         int curveIndex2 = curveIndex1 + 1;
         if (curveList.Count <= curveIndex1) { return Vector3.zero; }

@@ -221,7 +221,7 @@ public class JSONObject {
 
 	static void PrintString(StringBuilder sb, string s) {
 		sb.Append('"');
-		foreach (char c in s) {
+		foreach (char c in s ?? "") {
 			switch (c) {
 				case '"': sb.Append("\\\""); break;
 				case '\\': sb.Append("\\\\"); break;

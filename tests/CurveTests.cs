@@ -44,6 +44,15 @@ public class CurveTests {
 		Assert.Equal(new[] { 0f, 1f }, b.animAttrData[0].n.keys.Select(k => k.time));
 		Assert.Equal(1, b.animAttrData[1].i);
 		Assert.Equal(new[] { 0f, 4f }, b.animAttrData[1].y.keys.Select(k => k.value));
+
+		// Point 0's entry sits at position 2, after radius (i 0); its later key and tube's bool play back.
+		a.StoreDataKey(1, new DataStore { str = "curvePointPos", i = 0, v3 = new Vector3(0, -2, 0) });
+		a.StoreDataKey(2, new DataStore { str = "curvePointPos", i = 0, v3 = new Vector3(0, -4, 0) });
+		a.StoreDataKey(1, new DataStore { str = "tube", b = true });
+		a.TimedIndexEval(1.5f);
+		Assert.Equal(-3, a.curveControlPoints[0].transform.localPosition.y, 3);
+		Assert.Equal(3, a.radius, 3);
+		Assert.True(a.tube);
 	}
 
 	[Fact]
@@ -61,6 +70,8 @@ public class CurveTests {
 		// Each of the two curves lasts 10 s; at 12 s the follower is on the second.
 		Frames(400);
 		Assert.Equal(5, c.follower.transform.position.z, 3);
+		// From 10 s to 30 s, 15 s is halfway along the first curve.
+		Assert.Equal(new Vector3(1.5f, 0, 0), c.GetCurveCollectionLerp(10, 30, 15));
 
 		first.curveControlPoints[0].transform.localPosition = new Vector3(0, 7, 0);
 		c.SetCurveSubdivision(8);

@@ -73,7 +73,7 @@ public class RecordTests {
 		rec.AddEvent(1, "b", new DataStore { str = "s", i = 1, v3 = Vector3.one });
 		rec.AddEvent(3, "d", new DataStore { str = "q", n = 3, q = Quaternion.identity });
 		rec.AddEvent(2, "c", new DataStore { str = "b", b = true });
-		rec.AddEvent(.5f, "a", new DataStore { str = "" });
+		rec.AddEvent(.5f, "a", new DataStore { i = 7 });
 		Assert.Equal(new[] { .5f, 1, 2, 3 }, rec.eventTimes);
 		Assert.Equal(new[] { "a", "b", "c", "d" }, rec.eventAttrs);
 
