@@ -239,11 +239,12 @@ public class AnimatedCurve : CurveObject
     {
         for (int i = 0; i < animAttrs.Count; i++)
         {
+            float n = animAttrData[i].n.Evaluate(currentTime);
             DataStore ds = new DataStore() {
                 str = animAttrs[i],
                 i = animAttrData[i].i,
-                n = animAttrData[i].n.Evaluate(currentTime),
-                b = animAttrData[i].n.Evaluate(currentTime) >= .5f,
+                n = n,
+                b = n >= .5f,
                 v3 = new Vector3(
                     animAttrData[i].x.Evaluate(currentTime),
                     animAttrData[i].y.Evaluate(currentTime),
