@@ -250,14 +250,14 @@ public class OrientationRecorder : MonoBehaviour {
 	public List<DataStore> eventDatas = new List<DataStore>();
 
 	/// <summary>
-	/// Index of the last fired event; searching starts one past it.
+	/// Index of the last fired event, -1 before any; searching starts one past it.
 	/// </summary>
-	private int eventIndex = 0;
+	private int eventIndex = -1;
 	public void EvalEvent(float time) {	
 		for(int i = eventIndex+1; i < eventTimes.Count; i++) {
-			// The first later event with time at most 0.1 past the current time fires. An event
-			// still far ahead also passes, because the difference is negative.
-			if((time - eventTimes[i]) <= 0.1f) {
+			// The first later event due no more than 0.1 after the current time fires, however
+			// long ago it was due.
+			if((eventTimes[i] - time) <= 0.1f) {
 				EvalEventN(i);
 				break;
 			}
@@ -319,6 +319,7 @@ public class OrientationRecorder : MonoBehaviour {
 		eventTimes.Clear();
 		eventAttrs.Clear();
 		eventDatas.Clear();
+		eventIndex = -1;
 	}
 	virtual public JSONObject SaveEventData() {
 		JSONObject data = JSONObject.Create();
@@ -357,11 +358,11 @@ public class OrientationRecorder : MonoBehaviour {
 		if(play) {
 			EvalTime(internalTime);
 
-			// Each EvalEvent call moves eventIndex forward or leaves it, and the last event is
-			// never passed by this loop.
-			while(eventIndex < eventTimes.Count - 1 && eventTimes[eventIndex] < internalTime) {
+			// Fires the events that are due in order: each EvalEvent call fires the next one and
+			// moves eventIndex to it.
+			while(eventIndex < eventTimes.Count - 1 && eventTimes[eventIndex + 1] < internalTime) {
 
-				if( !(eventIndex < eventTimes.Count - 1 && eventTimes[eventIndex] < internalTime) ) {
+				if( !(eventIndex < eventTimes.Count - 1 && eventTimes[eventIndex + 1] < internalTime) ) {
 					break;
 				}
 

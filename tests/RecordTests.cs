@@ -68,7 +68,8 @@ public class RecordTests {
 	[Fact]
 	public void EventsStayInTimeOrderAndRecordingLoadsElsewhere() {
 		Scene();
-		var rec = TimeRecordController.AddOrientationRecorder(new GameObject("a"));
+		var log = new GameObject("a").AddComponent<EventLog>();
+		var rec = TimeRecordController.AddOrientationRecorder(log.gameObject);
 		Move(rec.transform, 10);
 		rec.AddEvent(1, "b", new DataStore { str = "s", i = 1, v3 = Vector3.one });
 		rec.AddEvent(3, "d", new DataStore { str = "q", n = 3, q = Quaternion.identity });
@@ -82,6 +83,26 @@ public class RecordTests {
 		Assert.Equal(2, other.attrs.Count);
 		Assert.Equal(rec.SaveRecording().Print(), other.SaveRecording().Print());
 		Assert.False(other.record);
+
+		// Playback fires each event once it is due, in order, also after a jump past several.
+		rec.play = true;
+		trc.globalTime = .7f;
+		Run(1);
+		Assert.Equal(new[] { "a" }, log.fired);
+		rec.EvalEvent(3.5f);
+		Assert.Equal(new[] { "a", "b" }, log.fired);
+		trc.globalTime = 3.5f;
+		Run(1);
+		Assert.Equal(new[] { "a", "b", "c", "d" }, log.fired);
+		rec.ClearEventData();
+		rec.AddEvent(3.6f, "e", new DataStore());
+		Run(10);
+		Assert.Equal(new[] { "a", "b", "c", "d", "e" }, log.fired);
+	}
+
+	class EventLog : OrientationRecorder {
+		public List<string> fired = new List<string>();
+		public override void EventSwitch(string attr, DataStore data) => fired.Add(attr);
 	}
 
 	[Fact]
