@@ -84,7 +84,7 @@ public class SceneController : MonoBehaviour {
 				JSONObject saveData = SaveObjectRecordings();
 				if(saveData == null) return ;//dont save if empty
 				
-				localSaves.list[nLocalSaves-1] = SaveObjectRecordings();
+				localSaves.list[localSaves.list.Count - 1] = SaveObjectRecordings();
 				
 				PlayerPrefs.SetString(theSave, localSaves.Print());
 			}
@@ -192,9 +192,9 @@ public class SceneController : MonoBehaviour {
 		
 		JSONObject entireSave = JSONObject.Create();
 		entireSave.Add( objectSaves );
-		// Null is returned only when the types object has type NULL; the save holds the recordings
+		// Null is returned only when no object had a recording; the save holds the recordings
 		// only, not the types.
-		if(objectTypes.type == JSONObject.Type.NULL || objectTypes.type == JSONObject.Type.NULL) return null;
+		if(objectSaves.type == JSONObject.Type.NULL) return null;
 		return entireSave;
 	}
 

@@ -27,7 +27,7 @@ public class SceneObject : MonoBehaviour {
 			SceneController.me.sceneObjects.Add(this);
 		}
 
-		if(string.IsNullOrEmpty(saveName)) {
+		if(string.IsNullOrEmpty(saveName) && SceneController.me != null) {
 
 			saveName = SceneController.me.GetUsableName(saveType);
 
@@ -36,7 +36,7 @@ public class SceneObject : MonoBehaviour {
 
 	public void Save(out string destSaveName, out JSONObject destSaveData) {
 		destSaveName = saveName;
-		destSaveData = myORecord.SaveRecording();
+		destSaveData = myORecord != null ? myORecord.SaveRecording() : null;
    	}
 	public void SetSound(string soundName) {
 		foreach(AudioClip clip in sounds) {

@@ -111,9 +111,6 @@ public class TimeRecordController : MonoBehaviour {
 		// copy to load it.
 		toTime.saveJSONString = !string.IsNullOrEmpty(toDupe.saveJSONString) ? toDupe.saveJSONString : toDupe.SaveRecording().Print();
 		toTime.load = true;
-		// Once removed, the source is no longer reached by the controller's rewind, seek or replay
-		// loops.
-		me.timeRecords.Remove(toDupe);
 		return me.timeRecords[me.timeRecords.Count - 1]; //Return just recently added record.
 	}
 

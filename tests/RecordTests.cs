@@ -129,7 +129,7 @@ public class RecordTests {
 
 		string saved = tr.SaveRecording().Print();
 		var dup = TimeRecordController.AddTimeRecorder(new GameObject("d"), tr);
-		Assert.Equal(new List<TimeRecord> { dup }, trc.timeRecords);
+		Assert.Equal(new List<TimeRecord> { tr, dup }, trc.timeRecords);
 		Run(1);
 		Assert.Equal(saved, dup.SaveRecording().Print());
 
@@ -143,15 +143,19 @@ public class RecordTests {
 	public void SceneControllerSavesLoadsAndNames() {
 		Scene();
 		var so = Obj("box");
+		so.sceneDependancies = true;
 		Move(so.transform, 10);
-		so.myORecord.record = false;
 		Assert.DoesNotContain("box", PlayerPrefs.GetString(sc.theSave));
-		Run(10);
+		Move(so.transform, 30); // a first save, then a second one
+		so.myORecord.record = false;
+		Run(20); // the later saves update the latest entry
 		JSONObject rec = so.myORecord.SaveRecording();
 		var saves = JSONObject.Create(PlayerPrefs.GetString(sc.theSave));
+		Assert.Equal(2, saves.list.Count);
+		Assert.NotEqual(rec.Print(), saves.list[0].list[0].GetField("box").Print());
 		Assert.Equal(rec.Print(), saves.list[^1].list[0].GetField("box").Print());
 
-		string kept = "[" + saves.list[^1].Print() + "]";
+		string kept = saves.Print();
 		saves.Add(JSONObject.Create());
 		PlayerPrefs.SetString(sc.theSave, saves.Print());
 		var g = new GameObject("SceneController2");
