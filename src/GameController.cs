@@ -91,11 +91,11 @@ public class GameController : MonoBehaviour {
 			seaBottomVerts = new Vector3[SeaSkin.subdivisions * 2];
 			for (int i = 0; i < seaBottomVerts.Length; i++) {
 				if (i % 2 == 0) {
-					var lerper = SeaSkin.GetCurveLengthDistributedLerp(0, 1, i * (1f / (seaBottomVerts.Length / 2f)));
+					var lerper = SeaSkin.GetCurveLengthDistributedLerp(0, 1, i * (1f / (seaBottomVerts.Length - 2)));
 					seaBottomVerts[i] = new Vector3(lerper.x, lerper.y, rightHorizon.z);
 				} else {
 					seaBottomVerts[i] = new Vector3(
-						leftHorizon.x + (i * (1f / (seaBottomVerts.Length / 2f)) * screenWorldDimensions.x),
+						leftHorizon.x + (i * (1f / (seaBottomVerts.Length - 2)) * screenWorldDimensions.x),
 						leftHorizon.y - screenWorldDimensions.y / 2,
 						rightHorizon.z
 					);
@@ -106,7 +106,7 @@ public class GameController : MonoBehaviour {
 			for (int i = 0; i < seaBottomVerts.Length; i++) {
 				if (i % 2 != 0) {
 					// Here odd indices take curve points and even indices bottom-edge points, the
-					// opposite of the first build, and the lerp uses Length - 2 as the divisor.
+					// opposite of the first build.
 					var lerper = SeaSkin.GetCurveLengthDistributedLerp(0, 1, (i - 1) * (1f / (seaBottomVerts.Length - 2)));
 					seaBottomVerts[i] = new Vector3(lerper.x, lerper.y, lerper.z);
 				} else {

@@ -97,6 +97,8 @@ public class ShapeDraw : MonoBehaviour {
 		// mf.mesh returns this object's own mesh instance, so the edits do not change a shared
 		// mesh asset.
 		shapeMesh = mf.mesh;//so we can draw from this thing :/ ;;
+		// Cleared first, so the old triangles do not refuse fewer vertices.
+		shapeMesh.Clear();
 		shapeMesh.vertices = shapeVertices;
 		shapeMesh.triangles = shapeTriangles;
 		// The UVs are all zero because nothing fills them.

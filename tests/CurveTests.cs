@@ -131,6 +131,8 @@ public class CurveTests {
 		s.reverseNormals = true;
 		s.DrawShape(pts);
 		Assert.Equal(new[] { 0, 2, 3, 0, 3, 1, 1, 3, 4, 1, 4, 2 }, s.GetComponent<MeshFilter>().mesh.triangles.Take(12));
+		s.DrawShape(pts.Take(4).ToArray());
+		Assert.Equal(pts.Take(4), s.GetComponent<MeshFilter>().mesh.vertices);
 	}
 
 	[Fact]

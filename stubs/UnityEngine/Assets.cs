@@ -10,7 +10,17 @@ namespace UnityEngine {
 		int[] tris = new int[0];
 		public Bounds bounds;
 
-		public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = (Vector3[])value.Clone(); }
+		// As in Unity, vertices fewer than the triangles use are refused and the old ones kept.
+		public Vector3[] vertices {
+			get => (Vector3[])v.Clone();
+			set {
+				if (System.Array.Exists(tris, t => t >= value.Length)) {
+					Debug.LogError("Mesh: the triangles use more vertices than given");
+					return;
+				}
+				v = (Vector3[])value.Clone();
+			}
+		}
 		public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = (Vector2[])value.Clone(); }
 
 		// Setting triangles recalculates the bounds, as in Unity.
@@ -20,6 +30,12 @@ namespace UnityEngine {
 				tris = (int[])value.Clone();
 				RecalculateBounds();
 			}
+		}
+
+		public void Clear() {
+			v = new Vector3[0];
+			uvs = new Vector2[0];
+			tris = new int[0];
 		}
 
 		// Normals are not kept: nothing reads them.
