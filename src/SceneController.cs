@@ -84,7 +84,7 @@ public class SceneController : MonoBehaviour {
 				JSONObject saveData = SaveObjectRecordings();
 				if(saveData == null) return ;//dont save if empty
 				
-				localSaves.list[localSaves.list.Count - 1] = SaveObjectRecordings();
+				localSaves.list[localSaves.list.Count - 1] = saveData;
 				
 				PlayerPrefs.SetString(theSave, localSaves.Print());
 			}
