@@ -251,10 +251,10 @@ public class GUIController : MonoBehaviour {
 	private void SearchForButtons(int id, Vector3 position) {
 		var orthoRay = orthoCam.ScreenPointToRay(position);
 		Debug.DrawRay(orthoRay.origin, orthoRay.direction * orthoCam.farClipPlane);
-		var orthoHits = Physics.RaycastAll(orthoRay, orthoCam.farClipPlane, (int) LayerNames.ORTHO_HUD_LAYER_MASK);
+		var orthoHits = Physics.RaycastAll(orthoRay, orthoCam.farClipPlane, LayerNames.ORTHO_HUD_LAYER_MASK);
 		var perspRay = perspCam.ScreenPointToRay(position);
 		Debug.DrawRay(perspRay.origin, perspRay.direction * perspCam.farClipPlane);
-		var perspHits = Physics.RaycastAll(perspRay, perspCam.farClipPlane, (int) LayerNames.PERSP_HUD_LAYER_MASK);
+		var perspHits = Physics.RaycastAll(perspRay, perspCam.farClipPlane, LayerNames.PERSP_HUD_LAYER_MASK);
 		var hits = new RaycastHit[orthoHits.Length + perspHits.Length];
 		Array.Copy(orthoHits, hits, orthoHits.Length);
 		Array.Copy(perspHits, 0, hits, orthoHits.Length, perspHits.Length);
@@ -301,24 +301,24 @@ public class GUIController : MonoBehaviour {
 		// Split-screen: the left half of the screen goes through the left eye camera and the right
 		// half through the right eye. The mask follows the current screen's layer.
 		if (position.x < Screen.width / 2) {
-			if (currentScreen.LayerMask == (int) LayerNames.PERSP_HUD_LAYER_MASK) {
+			if (currentScreen.LayerMask == LayerNames.PERSP_HUD_LAYER_MASK) {
 				Ray VRCam = VRLeftEye.ScreenPointToRay(position);
 				Debug.DrawRay(VRCam.origin, VRCam.direction * VRLeftEye.farClipPlane, Color.white, 3);
-				orthoHits = Physics.RaycastAll(VRCam, VRLeftEye.farClipPlane, (int) LayerNames.PERSP_HUD_LAYER_MASK);
+				orthoHits = Physics.RaycastAll(VRCam, VRLeftEye.farClipPlane, LayerNames.PERSP_HUD_LAYER_MASK);
 			} else {
 				Ray VRCam = VRLeftEye.ScreenPointToRay(position);
 				Debug.DrawRay(VRCam.origin, VRCam.direction * VRLeftEye.farClipPlane, Color.white, 3);
-				orthoHits = Physics.RaycastAll(VRCam, VRLeftEye.farClipPlane, (int) LayerNames.ORTHO_HUD_LAYER_MASK);
+				orthoHits = Physics.RaycastAll(VRCam, VRLeftEye.farClipPlane, LayerNames.ORTHO_HUD_LAYER_MASK);
 			}
 		} else {
-			if (currentScreen.LayerMask == (int) LayerNames.PERSP_HUD_LAYER_MASK) {
+			if (currentScreen.LayerMask == LayerNames.PERSP_HUD_LAYER_MASK) {
 				Ray VRCam = VRRightEye.ScreenPointToRay(position);
 				Debug.DrawRay(VRCam.origin, VRCam.direction * VRRightEye.farClipPlane, Color.white, 3);
-				perspHits = Physics.RaycastAll(VRCam, VRRightEye.farClipPlane, (int) LayerNames.PERSP_HUD_LAYER_MASK);
+				perspHits = Physics.RaycastAll(VRCam, VRRightEye.farClipPlane, LayerNames.PERSP_HUD_LAYER_MASK);
 			} else {
 				Ray VRCam = VRRightEye.ScreenPointToRay(position);
 				Debug.DrawRay(VRCam.origin, VRCam.direction * VRRightEye.farClipPlane, Color.white, 3);
-				perspHits = Physics.RaycastAll(VRCam, VRRightEye.farClipPlane, (int) LayerNames.ORTHO_HUD_LAYER_MASK);
+				perspHits = Physics.RaycastAll(VRCam, VRRightEye.farClipPlane, LayerNames.ORTHO_HUD_LAYER_MASK);
 			}
 		}
 		// Only one eye casts per call, so at most one array is non-empty. The distance loop then

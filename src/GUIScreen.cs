@@ -94,9 +94,9 @@ public class GUIScreen : MonoBehaviour, ActionAcceptor {
 	public int LayerMask {
 		get {
 			if (orthographic) {
-				return (int) LayerNames.ORTHO_HUD_LAYER_MASK;
+				return LayerNames.ORTHO_HUD_LAYER_MASK;
 			}
-			return (int) LayerNames.PERSP_HUD_LAYER_MASK;
+			return LayerNames.PERSP_HUD_LAYER_MASK;
 		}
 	}
 
