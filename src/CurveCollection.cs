@@ -63,7 +63,7 @@ public class CurveCollection : MonoBehaviour {
 
     private void SaveCurve(CurveObject co, bool b = false, string str = "", int i = 0, float n = 0)
     {
-        co.SaveToFile(str + co.name + ".txt");
+        co.SaveToFile(str + co.name + curveFileExtension);
     }
 
     private void SetCurveSubdivisionDel(CurveObject co, bool b = false, string str = "", int i = 0, float n = 0)
