@@ -296,38 +296,38 @@ public class GUIController : MonoBehaviour {
 	/// </summary>
 	private void SearchForVRButtons(int id, Vector3 position) {
 		RaycastHit[] hits;
-		RaycastHit[] orthoHits = new RaycastHit[0];
-		RaycastHit[] perspHits = new RaycastHit[0];
+		RaycastHit[] leftEyeHits = new RaycastHit[0];
+		RaycastHit[] rightEyeHits = new RaycastHit[0];
 		// Split-screen: the left half of the screen goes through the left eye camera and the right
 		// half through the right eye. The mask follows the current screen's layer.
 		if (position.x < Screen.width / 2) {
 			if (currentScreen.LayerMask == LayerNames.PERSP_HUD_LAYER_MASK) {
-				Ray VRCam = VRLeftEye.ScreenPointToRay(position);
-				Debug.DrawRay(VRCam.origin, VRCam.direction * VRLeftEye.farClipPlane, Color.white, 3);
-				orthoHits = Physics.RaycastAll(VRCam, VRLeftEye.farClipPlane, LayerNames.PERSP_HUD_LAYER_MASK);
+				Ray eyeRay = VRLeftEye.ScreenPointToRay(position);
+				Debug.DrawRay(eyeRay.origin, eyeRay.direction * VRLeftEye.farClipPlane, Color.white, 3);
+				leftEyeHits = Physics.RaycastAll(eyeRay, VRLeftEye.farClipPlane, LayerNames.PERSP_HUD_LAYER_MASK);
 			} else {
-				Ray VRCam = VRLeftEye.ScreenPointToRay(position);
-				Debug.DrawRay(VRCam.origin, VRCam.direction * VRLeftEye.farClipPlane, Color.white, 3);
-				orthoHits = Physics.RaycastAll(VRCam, VRLeftEye.farClipPlane, LayerNames.ORTHO_HUD_LAYER_MASK);
+				Ray eyeRay = VRLeftEye.ScreenPointToRay(position);
+				Debug.DrawRay(eyeRay.origin, eyeRay.direction * VRLeftEye.farClipPlane, Color.white, 3);
+				leftEyeHits = Physics.RaycastAll(eyeRay, VRLeftEye.farClipPlane, LayerNames.ORTHO_HUD_LAYER_MASK);
 			}
 		} else {
 			if (currentScreen.LayerMask == LayerNames.PERSP_HUD_LAYER_MASK) {
-				Ray VRCam = VRRightEye.ScreenPointToRay(position);
-				Debug.DrawRay(VRCam.origin, VRCam.direction * VRRightEye.farClipPlane, Color.white, 3);
-				perspHits = Physics.RaycastAll(VRCam, VRRightEye.farClipPlane, LayerNames.PERSP_HUD_LAYER_MASK);
+				Ray eyeRay = VRRightEye.ScreenPointToRay(position);
+				Debug.DrawRay(eyeRay.origin, eyeRay.direction * VRRightEye.farClipPlane, Color.white, 3);
+				rightEyeHits = Physics.RaycastAll(eyeRay, VRRightEye.farClipPlane, LayerNames.PERSP_HUD_LAYER_MASK);
 			} else {
-				Ray VRCam = VRRightEye.ScreenPointToRay(position);
-				Debug.DrawRay(VRCam.origin, VRCam.direction * VRRightEye.farClipPlane, Color.white, 3);
-				perspHits = Physics.RaycastAll(VRCam, VRRightEye.farClipPlane, LayerNames.ORTHO_HUD_LAYER_MASK);
+				Ray eyeRay = VRRightEye.ScreenPointToRay(position);
+				Debug.DrawRay(eyeRay.origin, eyeRay.direction * VRRightEye.farClipPlane, Color.white, 3);
+				rightEyeHits = Physics.RaycastAll(eyeRay, VRRightEye.farClipPlane, LayerNames.ORTHO_HUD_LAYER_MASK);
 			}
 		}
 		// Only one eye casts per call, so at most one array is non-empty. The distance loop then
 		// measures from the eye that cast.
-		hits = (orthoHits.Length > 0) ? orthoHits : perspHits;
+		hits = (leftEyeHits.Length > 0) ? leftEyeHits : rightEyeHits;
 
 		float[] distances = new float[hits.Length];
 		for (int i = 0; i < hits.Length; i++) {
-			if (i < orthoHits.Length) {
+			if (i < leftEyeHits.Length) {
 				distances[i] = (hits[i].point - VRLeftEye.transform.position).magnitude;
 			} else {
 				distances[i] = (hits[i].point - VRRightEye.transform.position).magnitude;
