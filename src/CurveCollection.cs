@@ -148,10 +148,10 @@ public class CurveCollection : MonoBehaviour {
     {
         if (curveCollection.list.Count > 0)
         {
-            foreach (JSONObject cmc in curveCollection.list)
+            foreach (JSONObject curveJSON in curveCollection.list)
             {
                 CurveObject co = CreateCurve();
-                co.LoadCurve(cmc);
+                co.LoadCurve(curveJSON);
             }
         }
     }
