@@ -38,9 +38,7 @@ public class CurveCollection : MonoBehaviour {
         float timeOffset1 = curveIndex1 * curveTime + timeStart;
         float timeOffset2 = curveIndex2 * curveTime + timeStart;
 
-        Vector3 pos = curveList[curveIndex1].GetCurveLerp(timeOffset1, timeOffset2, currentTime);
-
-        return pos;
+        return curveList[curveIndex1].GetCurveLerp(timeOffset1, timeOffset2, currentTime);
     }
 
     void DoThingToCurves(CurveGroupDelegate curveGroupDelegate, bool b = false, string str = "", int i = 0, float n = 0)

@@ -107,8 +107,7 @@ public class GameController : MonoBehaviour {
 				if (i % 2 != 0) {
 					// Here odd indices take curve points and even indices bottom-edge points, the
 					// opposite of the first build.
-					var lerper = SeaSkin.GetCurveLengthDistributedLerp(0, 1, (i - 1) * (1f / (seaBottomVerts.Length - 2)));
-					seaBottomVerts[i] = new Vector3(lerper.x, lerper.y, lerper.z);
+					seaBottomVerts[i] = SeaSkin.GetCurveLengthDistributedLerp(0, 1, (i - 1) * (1f / (seaBottomVerts.Length - 2)));
 				} else {
 					seaBottomVerts[i] = new Vector3(
 						leftHorizon.x + (i * (1f / (seaBottomVerts.Length - 2)) * screenWorldDimensions.x),

@@ -402,8 +402,7 @@ public class OrientationRecorder : MonoBehaviour {
 		data.AddField("attrDatas", attrDatasJSON);
 
 		if(eventTimes.Count > 0) {
-			JSONObject eventTimesJSON = SaveEventData();
-			data.AddField("events", eventTimesJSON);
+			data.AddField("events", SaveEventData());
 		}
 
 		return data;
