@@ -361,11 +361,6 @@ public class OrientationRecorder : MonoBehaviour {
 			// Fires the events that are due in order: each EvalEvent call fires the next one and
 			// moves eventIndex to it.
 			while(eventIndex < eventTimes.Count - 1 && eventTimes[eventIndex + 1] < internalTime) {
-
-				if( !(eventIndex < eventTimes.Count - 1 && eventTimes[eventIndex + 1] < internalTime) ) {
-					break;
-				}
-
 				EvalEvent(internalTime);
 			}
 
